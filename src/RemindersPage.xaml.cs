@@ -1,0 +1,52 @@
+using IxriRex.Models;
+using IxriRex.Resources.Resx;
+using IxriRex.ViewModels;
+using static Microsoft.Maui.Controls.Application;
+using static System.Net.Mime.MediaTypeNames;
+
+namespace IxriRex;
+
+public partial class RemindersPage : ContentPage
+{
+	public RemindersPage()
+	{
+		InitializeComponent();
+        string Position = Preferences.Default.Get("Lang", "Unknown");
+        Extensions.Translator.Instance.CultureInfo = new System.Globalization.CultureInfo(Position);
+        Extensions.Translator.Instance.OnPropertyChanged(); // updates all the text on objects in our xaml page 
+    }
+
+
+    private void selectedUserReminder_SelectionChanged(object sender, Syncfusion.Maui.Inputs.SelectionChangedEventArgs e)
+    {
+        if (BindingContext is RemindersViewModel ViewModel)
+        {
+            int selectedDoctorID = ((Users)e.CurrentSelection[0]).DoctorID;
+            ViewModel.GenerateSource(selectedDoctorID);
+        }
+    }
+
+
+    private void Left_Date_Button_Clicked(object sender, EventArgs e)
+    {
+        if (BindingContext is RemindersViewModel ViewModel)
+        {
+            ViewModel.Date_Add(-1);
+        }
+    }
+
+    private void Right_Date_Button_Clicked(object sender, EventArgs e)
+    {
+
+        if (BindingContext is RemindersViewModel ViewModel)
+        {
+            ViewModel.Date_Add(1);
+        }
+    }
+
+    private async void BackButton_Clicked(object sender, EventArgs e)
+    {
+        await Navigation.PopModalAsync();
+    }
+
+}
