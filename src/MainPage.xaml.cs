@@ -1,5 +1,4 @@
 using System.Globalization;
-using IxriRex.Resources.Localization;
 using IxriRex.Extensions;
 
 namespace IxriRex;

@@ -1,7 +1,6 @@
 using System;
 using IxriRex.Data;
 using IxriRex.Extensions;
-using IxriRex.Helpers;
 using IxriRex.Models;
 using IxriRex.Resources.Resx;
 using IxriRex.ViewModels;
@@ -10,8 +9,6 @@ using Syncfusion.Maui.Scheduler;
 using System.Collections.ObjectModel;
 using Syncfusion.Maui.Expander;
 using System.Linq;
-using Syncfusion.Maui.Picker;
-using Syncfusion.Maui.ComboBox;
 using Syncfusion.Maui.Inputs;
 using static System.Runtime.InteropServices.JavaScript.JSType;
 

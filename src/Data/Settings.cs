@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using IxriRex.Models;
+using Location = IxriRex.Models.Location;
 
 namespace IxriRex.Data
 {

@@ -2,13 +2,10 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using IxriRex.Models;
-using IxriRex.Services;
-using IxriRex.Interface;
 using Syncfusion.Maui.Scheduler;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Net.Http;
-using IxriRex.Platforms.Android.Services;
 
 
 namespace IxriRex.ViewModels
