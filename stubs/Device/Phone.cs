@@ -270,7 +270,12 @@ namespace Device
             protected override object CreatePlatformElement() => new object();
         }
 
-        class PlainViewHandler() : ViewHandler<IView, object>(new PropertyMapper<IView, PlainViewHandler>())
+        /// <summary>A page's handler; a navigation page's requests are finished at once, as a phone's would be.</summary>
+        class PlainViewHandler() : ViewHandler<IView, object>(new PropertyMapper<IView, PlainViewHandler>(), new CommandMapper<IView, PlainViewHandler>
+        {
+            ["RequestNavigation"] = (handler, view, request) =>
+                ((Element)view).Dispatcher.Dispatch(() => ((IStackNavigation)view).NavigationFinished(((NavigationRequest)request).NavigationStack)),
+        })
         {
             protected override object CreatePlatformView() => new object();
         }
