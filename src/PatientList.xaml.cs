@@ -46,7 +46,7 @@ public partial class PatientList : ContentPage
             return;
         isClicked = true;
         Patient patient = (Patient)((ImageButton)sender).CommandParameter;
-        await this.Navigation.PushAsync(new SchedulerPage(patient, SelectedDate), true);
+        await this.Navigation.PushModalAsync(new SchedulerPage(patient, SelectedDate), true);
         isClicked = false;
     }
 
@@ -98,7 +98,7 @@ public partial class PatientList : ContentPage
             return;
         isClicked = true;
         var imgbtn = (ImageButton)sender;
-        await this.Navigation.PushAsync(new SchedulerPage(SelectedDate,true), true);
+        await this.Navigation.PushModalAsync(new SchedulerPage(SelectedDate,true), true);
         isClicked = false;
     }
 }

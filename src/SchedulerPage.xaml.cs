@@ -132,7 +132,6 @@ public partial class SchedulerPage : ContentPage
                 {
                     model.UpdateEditor(appointment!, selectedDate, doctorid);
                     Settings.bComingFromMainMenu = false;
-                    await Navigation.PopToRootAsync();
                     await Navigation.PushModalAsync(new PatientList(selectedDate), true);
                 }
             }

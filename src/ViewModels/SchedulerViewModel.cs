@@ -105,6 +105,7 @@ namespace IxriRex.ViewModels
                     data = CondenseToScheduler(FullAppointments[y]);
                     Appointments.Add(data);
                 }
+                appointment = Appointments.FirstOrDefault(a => Equals(a.Id, appointment?.Id)) ?? appointment;
 
             }
             catch (Exception xyz)

@@ -7,6 +7,7 @@ using IxriRex;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Handlers;
+using Syncfusion.Maui.Core;
 using Syncfusion.Maui.Inputs;
 using Syncfusion.Maui.Popup;
 using Syncfusion.Maui.Scheduler;
@@ -255,6 +256,7 @@ namespace Device
                 case TimePicker picker: return $"TimePicker{name}: {picker.Time:hh\\:mm}";
                 case SfComboBox combo: return $"ComboBox{name}: {combo.GetDisplayText(combo.SelectedItem)}";
                 case SfPopup popup: return $"Popup{name}:";
+                case SfTextInputLayout layout: return layout.Hint;
                 case SfScheduler scheduler:
                     var dates = scheduler.VisibleDates;
                     var lines = (scheduler.AppointmentsSource ?? Array.Empty<object>()).OfType<SchedulerAppointment>()
