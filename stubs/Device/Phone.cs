@@ -90,7 +90,7 @@ namespace Device
                 {
                     case "show": Show(); break;
                     case "type": Type(Find(name, null), rest); break;
-                    case "tap": Tap(name, rest); break;
+                    case "tap": Tap(line.Substring(4).Trim()); break;
                     case "search": ((ISearchBarController)Find(name, null)).OnSearchButtonPressed(); break;
                     case "refresh": ((IListViewController)Find(name, null)).SendRefreshing(); break;
                     case "pick": Pick(Find(name, null), rest); break;
@@ -136,14 +136,16 @@ namespace Device
             }
         }
 
-        void Tap(string what, string rest)
+        void Tap(string what)
         {
-            if (what == "Scheduler" && rest != null)
+            if (what.StartsWith("Scheduler "))
             {
-                ((SfScheduler)Find(what, null)).Tap(DateTime.Parse(rest, CultureInfo.InvariantCulture));
+                ((SfScheduler)Find("Scheduler", null)).Tap(DateTime.Parse(what.Substring(10), CultureInfo.InvariantCulture));
                 return;
             }
-            Element element = Find(what, rest == null ? null : int.Parse(rest));
+            int split = what.LastIndexOf(' ');
+            int? item = split > 0 && int.TryParse(what.Substring(split + 1), out int n) ? n : null;
+            Element element = Find(item == null ? what : what.Substring(0, split), item);
             switch (element)
             {
                 case IButtonController button when ((VisualElement)element).IsEnabled:
