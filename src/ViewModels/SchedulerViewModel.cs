@@ -297,7 +297,7 @@ namespace IxriRex.ViewModels
                 {
                     if (newcustomer == true)
                     {
-                        if ((mobile != "") && (idnumber != ""))
+                        if (!string.IsNullOrEmpty(mobile) && !string.IsNullOrEmpty(idnumber))
                         {
                             isok = true;
                         }
