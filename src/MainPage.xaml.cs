@@ -115,8 +115,8 @@ public partial class MainPage : ContentPage
         try
         {
             btnLogin.IsEnabled = false;
-            string loginValue = Login.Text.Trim();
-            string pwdValue = Password.Text.Trim();
+            string loginValue = (Login.Text ?? "").Trim();
+            string pwdValue = (Password.Text ?? "").Trim();
 
             if (loginValue == "")
             {
