@@ -30,7 +30,7 @@ namespace IxriRex
             XElement response = await CallAsync("GetLoginCredentials", ("loginame", loginame), ("pwd", pwd), ("database", ""), ("intLoginID", -1));
             if (response == null || !(bool)response.Element(tempuri + "GetLoginCredentialsResult"))
             {
-                return (false, "", "");
+                return (false, "", "-1");
             }
             return (true, (string)response.Element(tempuri + "database"), (string)response.Element(tempuri + "intLoginID"));
         }

@@ -16,9 +16,9 @@ namespace IxriRex.Tests
         readonly StringWriter output = new StringWriter();
         Phone phone;
 
-        public TestDevice()
+        public TestDevice(string data = null)
         {
-            service = SoapServer.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "data.json"));
+            service = SoapServer.Start("http://127.0.0.1:0", data ?? Path.Combine(AppContext.BaseDirectory, "data.json"));
             ServiceUrl = service.Urls.First() + "/SoapService";
             Phone.SetPreference(State, "ServiceUrl", ServiceUrl);
         }
@@ -43,6 +43,13 @@ namespace IxriRex.Tests
                 phone.Do(command);
             }
             return output.ToString().Substring(from);
+        }
+
+        /// <summary>Points the app's Preferences at this device's state without starting the app.</summary>
+        public TestDevice UsePreferences()
+        {
+            PhoneFacts.Install(typeof(Microsoft.Maui.Storage.Preferences), "SetDefault", new PhoneStorage(State));
+            return this;
         }
 
         public string LogIn(string login = "doctor", string password = "doctor123") =>
