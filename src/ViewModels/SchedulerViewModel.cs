@@ -261,8 +261,8 @@ namespace IxriRex.ViewModels
                 bool datevalid = true;
 
 
-                DateTime endDate = this.AppointmentEditorModel.EndDate.Add(AppointmentEditorModel.EndTime);
-                DateTime startDate = this.AppointmentEditorModel.StartDate.Add(AppointmentEditorModel.StartTime);
+                DateTime endDate = this.AppointmentEditorModel.EndDate.Date.Add(AppointmentEditorModel.EndTime);
+                DateTime startDate = this.AppointmentEditorModel.StartDate.Date.Add(AppointmentEditorModel.StartTime);
 
                 TimeSpan endTime = this.AppointmentEditorModel.EndTime;
                 TimeSpan startTime = this.AppointmentEditorModel.StartTime;
