@@ -184,7 +184,6 @@ namespace Device
         static IEnumerable<string> Names(Element element)
         {
             yield return element.StyleId;
-            yield return element.GetType().Name;
             switch (element)
             {
                 case Label label: yield return label.Text; break;
