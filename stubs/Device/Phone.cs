@@ -1,6 +1,5 @@
 // The device stand-in: starts the app through MauiProgram.CreateMauiApp() as a phone would, shows its
 // pages as text and carries out a person's commands on them (see the README).
-using System.Collections;
 using System.Globalization;
 using System.Reflection;
 using IxriRex;
@@ -40,7 +39,7 @@ namespace Device
             {
                 MauiApp mauiApp = MauiProgram.CreateMauiApp();
                 var context = new MauiContext(new PhoneServices(mauiApp.Services, Alert));
-                var application = (IApplication)mauiApp.Services.GetRequiredService<IApplication>();
+                var application = mauiApp.Services.GetRequiredService<IApplication>();
                 window = (Window)application.CreateWindow(new ActivationState(context));
                 window.ModalPushing += (s, e) => Attach(e.Modal);
                 var windowHandler = new PlainWindowHandler();
