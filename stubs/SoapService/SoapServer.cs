@@ -142,11 +142,11 @@ namespace SoapService
         /// <summary>Adds (id "-1") or updates an appointment, first recording a new customer when asked; "-1" when refused.</summary>
         static string Save(Func<string, JsonArray> table, Dictionary<string, string> args)
         {
-            if (table("Appointment").Parent == null)
+            var appointments = table("Appointment");
+            if (appointments.Parent == null)
             {
                 return "-1";
             }
-            var appointments = table("Appointment");
             int NextId(JsonArray rows, string key) => rows.Select(r => (int)r[key]).DefaultIfEmpty(0).Max() + 1;
             JsonObject appointment;
             if (args["appointmentID"] == "-1")
