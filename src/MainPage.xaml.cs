@@ -100,6 +100,11 @@ public partial class MainPage : ContentPage
 
     void OnLanguagesRadioButtonCheckedChanged(object sender, CheckedChangedEventArgs e)
     {
+        if (!e.Value)
+        {
+            return;
+        }
+
         RadioButton rb = sender as RadioButton;
         languagePicked = rb.Value.ToString();
 
@@ -142,6 +147,11 @@ public partial class MainPage : ContentPage
                 await SecureStorage.Default.SetAsync("Pwd", pwdValue);
                 Preferences.Default.Set("Lang", languagePicked);
             }
+            else
+            {
+                Preferences.Default.Remove("Login");
+                SecureStorage.Default.Remove("Pwd");
+            }
 
             if (isUserValid)
             {
@@ -161,11 +171,11 @@ public partial class MainPage : ContentPage
                 await DisplayAlert("Login Failed", "Please check your credentials!", "OK");
             }
         }
-        catch
+        catch (Exception ex)
         {
             this.incIndicator.IsRunning = false;
             btnLogin.IsEnabled = true;
-            await DisplayAlert("Login Failed", "Please check your credentials!", "OK");
+            await DisplayAlert("Login Failed", ex.Message, "OK");
         }
     }
 

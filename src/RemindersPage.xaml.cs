@@ -19,7 +19,7 @@ public partial class RemindersPage : ContentPage
 
     private void selectedUserReminder_SelectionChanged(object sender, Syncfusion.Maui.Inputs.SelectionChangedEventArgs e)
     {
-        if (BindingContext is RemindersViewModel ViewModel)
+        if (BindingContext is RemindersViewModel ViewModel && e.CurrentSelection.Count > 0)
         {
             int selectedDoctorID = ((Users)e.CurrentSelection[0]).DoctorID;
             ViewModel.GenerateSource(selectedDoctorID);

@@ -24,6 +24,7 @@ public partial class SchedulerPage : ContentPage
     string startDate = "";
     string endDate = "";
     string doctorid = "-1";
+    int fetches = 0;
     public SchedulerPage()
     {
         InitializeComponent();
@@ -69,7 +70,12 @@ public partial class SchedulerPage : ContentPage
             {
                 model.AppointmentEditorModel.Type = firsttype;
             }
+            int fetch = ++fetches;
             apps = await soapClient.GetAppointments(companyname, startDate, endDate, doctorid, userid, view.ToString());
+            if (fetch != fetches)
+            {
+                return;
+            }
             if (apps != null)
             {
                 model.PopulateCalendar(apps);

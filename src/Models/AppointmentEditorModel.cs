@@ -94,6 +94,7 @@ namespace IxriRex.Models
                 apptype.AppointTypeId = 2;
                 apptype.Name = "asdasd";
                 tempcolors.Add(apptype);
+                apptype = new AppointType();
                 apptype.AppointTypeId = 3;
                 apptype.Name = "asdasddfsdfsd";
                 tempcolors.Add(apptype);

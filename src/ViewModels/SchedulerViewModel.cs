@@ -246,7 +246,7 @@ namespace IxriRex.ViewModels
             IsOpen = false;
         }
 
-        private void AddAppointmentDetails()
+        private async void AddAppointmentDetails()
         {
             try
             {
@@ -314,7 +314,7 @@ namespace IxriRex.ViewModels
 
                 if (isok == true)
                 {
-                    AppointmentDetails();
+                    await AppointmentDetails();
                 }
                 else
                 {
@@ -328,6 +328,15 @@ namespace IxriRex.ViewModels
                         Application.Current.MainPage.DisplayAlert("", "Please select a status!", "OK");
                         return;
                     }
+                    if (doc == null)
+                    {
+                        Application.Current.MainPage.DisplayAlert("", "Please select a doctor!", "OK");
+                        return;
+                    }
+                    if (datevalid == true)
+                    {
+                        Application.Current.MainPage.DisplayAlert("", "Please enter the new customer's mobile and ID number!", "OK");
+                    }
                 }
             }
             finally
@@ -337,8 +346,9 @@ namespace IxriRex.ViewModels
         }
 
 
-        private async void AppointmentDetails()
+        private async Task AppointmentDetails()
         {
+            SchedulerAppointment edited = null;
             try
             {
 
@@ -434,7 +444,7 @@ namespace IxriRex.ViewModels
                 else if (appointment != null)
                 {
 
-                    Appointments.Remove(appointment);
+                    edited = appointment;
 
 
                     fullAppointment = ExpandToFullAppointment(appointment);
@@ -513,6 +523,7 @@ namespace IxriRex.ViewModels
 
                     if (Convert.ToInt32(appointment.Id) != -1)
                     {
+                        Appointments.Remove(edited);
                         Appointments.Add(appointment);
                     }
                 }
@@ -522,6 +533,7 @@ namespace IxriRex.ViewModels
             catch (Exception xyz)
             {
                 string messe = xyz.ToString();
+                appointment.Id = -1;
                 Application.Current.MainPage.DisplayAlert("Error", messe, "OK");
             }
             finally
@@ -658,7 +670,10 @@ namespace IxriRex.ViewModels
             if (appointID != "-1")
             {
                 fullAppointment.AppointmentID = Convert.ToInt32(appointID);
-                FullAppointments.Add(fullAppointment);
+                if (!FullAppointments.Contains(fullAppointment))
+                {
+                    FullAppointments.Add(fullAppointment);
+                }
             }
 
 

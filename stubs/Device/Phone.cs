@@ -123,7 +123,7 @@ namespace Device
             switch (element)
             {
                 case SfComboBox combo:
-                    combo.SelectedItem = combo.ItemsSource.Cast<object>().First(i => combo.GetDisplayText(i) == (shown ?? ""));
+                    combo.SelectedItem = combo.ItemsSource.Cast<object>().FirstOrDefault(i => combo.GetDisplayText(i) == (shown ?? ""));
                     break;
                 case Picker picker:
                     picker.SelectedIndex = picker.Items.IndexOf(shown);

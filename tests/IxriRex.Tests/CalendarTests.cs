@@ -101,8 +101,9 @@ namespace IxriRex.Tests
             device.Do("tap cancelButton", "back", "tap Patients", "tap imgAddNew", "type subjectEntry Newman Paul");
             Assert.Contains("ALERT : Please select a type!", device.Do("tap saveButton"));
             Assert.Contains("ALERT : Please select a status!", device.Do("pick typeCombo Surgery", "tap saveButton"));
-            Assert.Equal("", device.Do("pick statusCombo Booked", "pick doctorCombo Dr. Elena Markou", "tap newCustomerCheck", "type idNumberEntry X123", "tap saveButton"));
-            Assert.Equal("", device.Do("type mobileEntry 99555000", "type idNumberEntry", "tap saveButton"));
+            const string newCustomer = "ALERT : Please enter the new customer's mobile and ID number!";
+            Assert.Contains(newCustomer, device.Do("pick statusCombo Booked", "pick doctorCombo Dr. Elena Markou", "tap newCustomerCheck", "type idNumberEntry X123", "tap saveButton"));
+            Assert.Contains(newCustomer, device.Do("type mobileEntry 99555000", "type idNumberEntry", "tap saveButton"));
             Assert.Contains("Popup sfPopup:", device.Do("show"));
         }
 

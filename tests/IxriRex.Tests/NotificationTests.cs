@@ -28,6 +28,7 @@ namespace IxriRex.Tests
             Assert.DoesNotContain("Item 1:", yesterday);
 
             Assert.Contains("Order gloves", device.Do("tap rightBtn", "pick selectedUserReminder reception", "show"));
+            Assert.Equal("", device.Do("pick selectedUserReminder"));
         }
     }
 }

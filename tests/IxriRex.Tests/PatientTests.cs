@@ -32,7 +32,10 @@ namespace IxriRex.Tests
             Assert.Contains($"DatePicker startDatePicker: {Day(1)}\nTimePicker startTimePicker: 14:00\n", editor);
             Assert.Contains("TimePicker endTimePicker: 15:00\n", editor);
 
-            Assert.Contains("ALERT : Appointment added", device.Do("pick typeCombo Filling", "pick statusCombo Booked", "tap saveButton"));
+            device.Do("pick typeCombo Filling", "pick statusCombo Booked");
+            // A second tap on Save while the first save waits for the service.
+            Application.Current.Dispatcher.Dispatch(() => device.Do("tap saveButton"));
+            Assert.Contains("ALERT : Appointment added", device.Do("tap saveButton"));
             var booked = (await new SoapServiceClient().GetAppointments("clinic", Day(1) + " 00:00:00", Day(1) + " 23:59:59", "2", "1", "Day"))
                 .Single(a => a.From == DateTime.Today.AddDays(1).AddHours(14));
             Assert.Equal((2, "Charalambous Nikos 99101112", "Filling"), (booked.CustID, booked.AppointmentTitle, booked.AppointmentType));

@@ -52,6 +52,12 @@ namespace IxriRex.Tests
             Assert.Contains("Entry Login: doctor\nEntry Password: *********\n", screen);
             Assert.Contains("RadioButton RU: (x) Русский", screen);
             Assert.Contains("Switch RememberMeID: on", screen);
+
+            device.Do("tap RememberMeID");
+            device.LogIn();
+            screen = device.Start().Do("show");
+            Assert.Contains("Entry Login: \nEntry Password: \n", screen);
+            Assert.Contains("Switch RememberMeID: off", screen);
         }
 
         [Fact]
