@@ -2,7 +2,6 @@ using IxriRex.Database;
 using IxriRex.Extensions;
 using System.Globalization;
 using Syncfusion.Licensing;
-using Microsoft.Maui.Storage;
 
 namespace IxriRex
 {

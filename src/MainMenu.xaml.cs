@@ -1,9 +1,5 @@
 using IxriRex.Data;
 using IxriRex.Models;
-using IxriRex.Resources.Resx;
-using Microsoft.Maui.Controls;
-using System.Net.NetworkInformation;
-using Syncfusion.Maui.Core;
 using System.Collections.ObjectModel;
 
 namespace IxriRex;

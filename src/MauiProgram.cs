@@ -1,6 +1,3 @@
-using System.Net.NetworkInformation;
-using Microsoft.Maui.LifecycleEvents;
-using Syncfusion.Licensing;
 using Syncfusion.Maui.Core.Hosting;
 
 

@@ -1,7 +1,5 @@
 using IxriRex.Models;
 using IxriRex.ViewModels;
-using System;
-using Microsoft.Maui.Controls;
 
 namespace IxriRex;
 

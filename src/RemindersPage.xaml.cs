@@ -1,8 +1,5 @@
 using IxriRex.Models;
-using IxriRex.Resources.Resx;
 using IxriRex.ViewModels;
-using static Microsoft.Maui.Controls.Application;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace IxriRex;
 

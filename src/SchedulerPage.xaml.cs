@@ -1,16 +1,9 @@
-using System;
 using IxriRex.Data;
-using IxriRex.Extensions;
 using IxriRex.Models;
-using IxriRex.Resources.Resx;
 using IxriRex.ViewModels;
-using Microsoft.Maui.Storage;
 using Syncfusion.Maui.Scheduler;
 using System.Collections.ObjectModel;
 using Syncfusion.Maui.Expander;
-using System.Linq;
-using Syncfusion.Maui.Inputs;
-using static System.Runtime.InteropServices.JavaScript.JSType;
 
 namespace IxriRex;
 

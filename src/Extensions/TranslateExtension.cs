@@ -1,8 +1,5 @@
 using System.ComponentModel;
 using System.Globalization;
-using System.Resources;
-using System.Windows.Input;
-using System.Xml.Linq;
 using IxriRex.Resources.Resx;
 
 namespace IxriRex.Extensions

@@ -1,6 +1,4 @@
-using System;
 using IxriRex.Models;
-using System.Net.Http;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 

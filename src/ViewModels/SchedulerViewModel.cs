@@ -1,11 +1,7 @@
-using Microsoft.Maui;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
 using IxriRex.Models;
 using Syncfusion.Maui.Scheduler;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Net.Http;
 
 
 namespace IxriRex.ViewModels
