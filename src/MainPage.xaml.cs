@@ -70,7 +70,7 @@ public partial class MainPage : ContentPage
 
         #endregion
 
-        //La language du programme. 
+        // The program's language.
         CultureInfo.CurrentUICulture = new CultureInfo(languagePicked);
     }
 

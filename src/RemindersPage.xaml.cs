@@ -8,8 +8,8 @@ public partial class RemindersPage : ContentPage
 	public RemindersPage()
 	{
 		InitializeComponent();
-        string Position = Preferences.Default.Get("Lang", "Unknown");
-        Extensions.Translator.Instance.CultureInfo = new System.Globalization.CultureInfo(Position);
+        string languagePref = Preferences.Default.Get("Lang", "Unknown");
+        Extensions.Translator.Instance.CultureInfo = new System.Globalization.CultureInfo(languagePref);
         Extensions.Translator.Instance.OnPropertyChanged(); // updates all the text on objects in our xaml page 
     }
 

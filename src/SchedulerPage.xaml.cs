@@ -46,17 +46,17 @@ public partial class SchedulerPage : ContentPage
 
             model.AppointmentEditorModel.TypeDataSource.Clear();
             AppointType firsttype = new AppointType();
-            int ii = 0;
-            foreach (AppointType dt in model.AppointmentEditorModel.AllTypeDataSource)
+            int count = 0;
+            foreach (AppointType type in model.AppointmentEditorModel.AllTypeDataSource)
             {
-                if (dt.DoctorId == Convert.ToInt32(doctorid) || doctorid == "-1")
+                if (type.DoctorId == Convert.ToInt32(doctorid) || doctorid == "-1")
                 {
-                    if (ii == 0)
+                    if (count == 0)
                     {
-                        firsttype = dt;
+                        firsttype = type;
                     }
-                    ii++;
-                    model.AppointmentEditorModel.TypeDataSource.Add(dt);
+                    count++;
+                    model.AppointmentEditorModel.TypeDataSource.Add(type);
                 }
             }
             if (doctorid != "-1")
@@ -86,21 +86,21 @@ public partial class SchedulerPage : ContentPage
         Scheduler.DisplayDate = DateTime.Today.Date.AddHours(8);
         if (BindingContext is SchedulerViewModel model)
         {
-            var appoiontment = new SchedulerAppointment();
-            appoiontment.Subject = patient.FullName + " " + patient.Telephone;
-            model.UpdateEditorPatient(appoiontment, selectedDate, patient);
+            var appointment = new SchedulerAppointment();
+            appointment.Subject = patient.FullName + " " + patient.Telephone;
+            model.UpdateEditorPatient(appointment, selectedDate, patient);
             sfPopup.Show();
         }
     }
-    public SchedulerPage(DateTime selectedDate, bool baddnewcustmer)
+    public SchedulerPage(DateTime selectedDate, bool addNewCustomer)
     {
         InitializeComponent();
         Scheduler.DisplayDate = DateTime.Today.Date.AddHours(8);
         if (BindingContext is SchedulerViewModel model)
         {
-            var appoiontment = new SchedulerAppointment();
-            appoiontment.Subject = "";
-            model.UpdateEditorPatient(appoiontment, selectedDate, null);
+            var appointment = new SchedulerAppointment();
+            appointment.Subject = "";
+            model.UpdateEditorPatient(appointment, selectedDate, null);
             sfPopup.Show();
         }
     }
@@ -149,12 +149,12 @@ public partial class SchedulerPage : ContentPage
     }
     private void selectedDoctorTextFilter_SelectionChanged(object sender, Syncfusion.Maui.Inputs.SelectionChangedEventArgs e)
     {
-        Doctor? dt = selectedDoctorTextFilter.SelectedValue as Doctor;
-        if (dt != null)
+        Doctor? doctor = selectedDoctorTextFilter.SelectedValue as Doctor;
+        if (doctor != null)
         {
-            if (doctorid != dt.DoctorID.ToString())
+            if (doctorid != doctor.DoctorID.ToString())
             {
-                doctorid = dt.DoctorID.ToString();
+                doctorid = doctor.DoctorID.ToString();
                 GetAppointmentsByView(startDate, endDate, Scheduler.View);
             }
         }

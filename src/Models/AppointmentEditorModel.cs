@@ -86,21 +86,21 @@ namespace IxriRex.Models
 
         public ObservableCollection<AppointType> GetAppointTypeByDoctorID(int doctorid)
         {
-            ObservableCollection<AppointType> tempcolors = new ObservableCollection<AppointType>();
+            ObservableCollection<AppointType> types = new ObservableCollection<AppointType>();
 
             if (doctorid == 2)
             {
                 AppointType apptype = new AppointType();
                 apptype.AppointTypeId = 2;
                 apptype.Name = "asdasd";
-                tempcolors.Add(apptype);
+                types.Add(apptype);
                 apptype = new AppointType();
                 apptype.AppointTypeId = 3;
                 apptype.Name = "asdasddfsdfsd";
-                tempcolors.Add(apptype);
+                types.Add(apptype);
             }
 
-            return tempcolors;
+            return types;
         }
 
         public ObservableCollection<AppointStatus> StatusDataSource

@@ -101,10 +101,10 @@ namespace IxriRex.ViewModels
             {
 
                 string SqlDB = Preferences.Default.Get("Database", "");
-                String SelectedDateString = SelectedDate.ToString("yyyy-MM-dd") + " 00:00:00";
-                String SelectedDateString2 = SelectedDate.ToString("yyyy-MM-dd") + " 23:59:59";
+                String fromDate = SelectedDate.ToString("yyyy-MM-dd") + " 00:00:00";
+                String toDate = SelectedDate.ToString("yyyy-MM-dd") + " 23:59:59";
 
-                ObservableCollection<ReminderInfo> results = await soapServiceClient.GetReminders(SqlDB, selectedUser.UserName, selectedUser.LoginID.ToString(), SelectedDateString, SelectedDateString2);
+                ObservableCollection<ReminderInfo> results = await soapServiceClient.GetReminders(SqlDB, selectedUser.UserName, selectedUser.LoginID.ToString(), fromDate, toDate);
 
                 ReminderInfo = results;
 

@@ -80,9 +80,9 @@ namespace IxriRex.ViewModels
                 AppointmentEditorModel.TypeDataSource.Clear();
                 AppointmentEditorModel.TypeDataSource = AppointmentEditorModel.GetAppointTypeByDoctorID(Convert.ToInt32(doctorid));
             }
-            catch (Exception abc)
+            catch (Exception ex)
             {
-                abc.ToString();
+                ex.ToString();
             }
         }
 
@@ -104,9 +104,9 @@ namespace IxriRex.ViewModels
                 appointment = Appointments.FirstOrDefault(a => Equals(a.Id, appointment?.Id)) ?? appointment;
 
             }
-            catch (Exception xyz)
+            catch (Exception ex)
             {
-                xyz.ToString();
+                ex.ToString();
             }
         }
 
@@ -120,9 +120,9 @@ namespace IxriRex.ViewModels
 
 
             }
-            catch (Exception xyz)
+            catch (Exception ex)
             {
-                xyz.ToString();
+                ex.ToString();
             }
         }
 
@@ -227,9 +227,9 @@ namespace IxriRex.ViewModels
 
                 IsOpen = false;
             }
-            catch (Exception xyz)
+            catch (Exception ex)
             {
-                await Application.Current.MainPage.DisplayAlert("Error:", xyz.ToString(), "OK");
+                await Application.Current.MainPage.DisplayAlert("Error:", ex.ToString(), "OK");
             }
             finally
             {
@@ -526,11 +526,11 @@ namespace IxriRex.ViewModels
 
 
             }
-            catch (Exception xyz)
+            catch (Exception ex)
             {
-                string messe = xyz.ToString();
+                string message = ex.ToString();
                 appointment.Id = -1;
-                Application.Current.MainPage.DisplayAlert("Error", messe, "OK");
+                Application.Current.MainPage.DisplayAlert("Error", message, "OK");
             }
             finally
             {
