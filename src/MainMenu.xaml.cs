@@ -94,7 +94,6 @@ public partial class MainMenu : ContentPage
         if (cReminders != null && cReminders.Count > 0)
         {
             bool bNewNotification = false;
-            int iNewCount = 0;
             for (int i = cReminders.Count; i > 0; i--)
             {
                 ReminderInfo reminder = cReminders[i - 1];
@@ -103,7 +102,6 @@ public partial class MainMenu : ContentPage
                     iLastNotificationID = reminder.AlertId;
                     bNewNotification = true;
                     Preferences.Default.Set("LastNotificationID", iLastNotificationID.ToString());
-                    iNewCount++;
                 }
             }
 

@@ -95,7 +95,6 @@ public partial class PatientList : ContentPage
         if (isClicked)
             return;
         isClicked = true;
-        var imgbtn = (ImageButton)sender;
         await this.Navigation.PushModalAsync(new SchedulerPage(SelectedDate,true), true);
         isClicked = false;
     }

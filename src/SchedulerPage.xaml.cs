@@ -39,7 +39,6 @@ public partial class SchedulerPage : ContentPage
         if (BindingContext is SchedulerViewModel model)
         {
             soapClient = new SoapServiceClient();
-            apps = new ObservableCollection<Appointment>();
             var companyname = Microsoft.Maui.Storage.Preferences.Default.Get<string>("Database", string.Empty);
             var userid = Microsoft.Maui.Storage.Preferences.Default.Get<string>("LoginID", string.Empty);
 

@@ -97,9 +97,7 @@ namespace IxriRex.ViewModels
 
                 for (int y = 0; y < FullAppointments.Count; y++)
                 {
-                    SchedulerAppointment data = new SchedulerAppointment();
-                    data = CondenseToScheduler(FullAppointments[y]);
-                    Appointments.Add(data);
+                    Appointments.Add(CondenseToScheduler(FullAppointments[y]));
                 }
                 appointment = Appointments.FirstOrDefault(a => Equals(a.Id, appointment?.Id)) ?? appointment;
 
@@ -528,9 +526,8 @@ namespace IxriRex.ViewModels
             }
             catch (Exception ex)
             {
-                string message = ex.ToString();
                 appointment.Id = -1;
-                Application.Current.MainPage.DisplayAlert("Error", message, "OK");
+                Application.Current.MainPage.DisplayAlert("Error", ex.ToString(), "OK");
             }
             finally
             {
