@@ -49,7 +49,7 @@ public partial class PatientList : ContentPage
     }
 
     /// <summary>
-    /// Call_ButtonClicked
+    /// CallButton_Clicked
     /// </summary>
     private async void CallButton_Clicked(object sender, EventArgs e)
     {
@@ -84,7 +84,7 @@ public partial class PatientList : ContentPage
     }
 
     /// <summary>
-    /// Back_ButtonClicked
+    /// BackButton_Clicked
     /// </summary>
     private async void BackButton_Clicked(object sender, EventArgs e)
     {
